@@ -282,8 +282,9 @@ public static class AndroidNativeDataStorage
         UnityEngine.PlayerPrefs.SetString(accunntNameKey, accountName);
 
         // Cleared before Synchronize, which in OfflineMode writes prefs. This persists the emptied
-        // local data.
+        // local data, and the forgotten save time makes the next sign-in download the cloud copy.
         AndroidNativeDataStorageData.OfflineDictionary.Clear();
+        LastTimeSave = default(DateTime);
 
         NativeDataStorage.SetState(NativeDataStorage.SystemState.OfflineMode);
 
