@@ -49,12 +49,7 @@ public class PlayGamesPlatform
 
     private string signedInAccount;
 
-    public PlayGamesPlatform()
-    {
-        SavedGame = new CloudSaves(this);
-    }
-
-    public ISavedGameClient SavedGame { get; private set; }
+    public ISavedGameClient SavedGame { get; } = new CloudSaves();
 
     public void Authenticate(Action<bool> callback)
     {
@@ -87,24 +82,17 @@ public class PlayGamesPlatform
     private class CloudSaves : ISavedGameClient
     {
         private readonly Dictionary<Tuple<string, string>, Save> saves = new Dictionary<Tuple<string, string>, Save>();
-        private readonly PlayGamesPlatform platform;
-
-        public CloudSaves(PlayGamesPlatform platform)
-        {
-            this.platform = platform;
-        }
 
         public void FetchAllSavedGames(DataSource source, Action<SavedGameRequestStatus, List<ISavedGameMetadata>> callback)
         {
             if(SignedOut(callback)) return;
-            callback(SavedGameRequestStatus.Success, saves.Where(entry => entry.Key.Item1 == platform.signedInAccount).Select(entry => (ISavedGameMetadata)entry.Value).ToList());
+            callback(SavedGameRequestStatus.Success, saves.Where(entry => entry.Key.Item1 == Instance.signedInAccount).Select(entry => (ISavedGameMetadata)entry.Value).ToList());
         }
 
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             if(SignedOut(callback)) return;
-            Save save;
-            callback(SavedGameRequestStatus.Success, saves.TryGetValue(Key(filename), out save) ? save : new Save { Filename = filename });
+            callback(SavedGameRequestStatus.Success, saves.TryGetValue(Key(filename), out var save) ? save : new Save { Filename = filename });
         }
 
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> callback)
@@ -128,12 +116,12 @@ public class PlayGamesPlatform
 
         private Tuple<string, string> Key(string filename)
         {
-            return Tuple.Create(platform.signedInAccount, filename);
+            return Tuple.Create(Instance.signedInAccount, filename);
         }
 
         private bool SignedOut<T>(Action<SavedGameRequestStatus, T> callback)
         {
-            if(platform.IsAuthenticated()) return false;
+            if(Instance.IsAuthenticated()) return false;
             callback(SavedGameRequestStatus.AuthenticationError, default(T));
             return true;
         }

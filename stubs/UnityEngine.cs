@@ -34,8 +34,7 @@ public static class PlayerPrefs
 
     private static T Get<T>(string key, T defaultValue)
     {
-        object value;
-        return values.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
+        return values.TryGetValue(key, out var value) && value is T typed ? typed : defaultValue;
     }
 }
 }

@@ -48,22 +48,17 @@ internal static class AndroidNativeDataStorageData
     /// </summary>
     internal static int GetInt(string key, int defaultValue)
     {
-        string text;
-        int value;
-        return CurrentDictionary.TryGetValue(key, out text) && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        return CurrentDictionary.TryGetValue(key, out var text) && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
     }
 
     internal static string GetString(string key, string defaultValue)
     {
-        string text;
-        return CurrentDictionary.TryGetValue(key, out text) ? text : defaultValue;
+        return CurrentDictionary.TryGetValue(key, out var text) ? text : defaultValue;
     }
 
     internal static float GetFloat(string key, float defaultValue)
     {
-        string text;
-        float value;
-        return CurrentDictionary.TryGetValue(key, out text) && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+        return CurrentDictionary.TryGetValue(key, out var text) && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
     }
 }
 
