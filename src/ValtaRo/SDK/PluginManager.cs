@@ -6,8 +6,8 @@ using GooglePlayGames.BasicApi.SavedGame;
 namespace ValtaRo.SDK
 {
 /// <summary>
-/// Signs the player in and out of Google Play Games and tells the listeners, which the saved-data
-/// module is.
+/// Signs the player in and out of Google Play Games and raises the events that the saved-data
+/// module listens to.
 /// </summary>
 public static class PluginManager
 {
