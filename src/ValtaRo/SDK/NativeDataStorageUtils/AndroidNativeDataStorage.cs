@@ -26,7 +26,7 @@ public static class AndroidNativeDataStorage
 
     private static string accountName = string.Empty;
 
-    internal static string accunntNameKey = "accName";
+    internal static string accountNameKey = "accName";
 
     private static string saveName = "cloudsave";
 
@@ -115,7 +115,7 @@ public static class AndroidNativeDataStorage
     {
         AndroidNativeDataStorageLoader.PrefsLoad();
 
-        accountName = UnityEngine.PlayerPrefs.GetString(accunntNameKey, string.Empty);
+        accountName = UnityEngine.PlayerPrefs.GetString(accountNameKey, string.Empty);
 
         NativeDataStorage.SetUserType(NativeDataStorage.UserType.Unknown);
         NativeDataStorage.SetState(NativeDataStorage.SystemState.Initializing);
@@ -279,7 +279,7 @@ public static class AndroidNativeDataStorage
 
         accountName = string.Empty;
 
-        UnityEngine.PlayerPrefs.SetString(accunntNameKey, accountName);
+        UnityEngine.PlayerPrefs.SetString(accountNameKey, accountName);
 
         // Cleared before Synchronize, which in OfflineMode writes prefs. This persists the emptied
         // local data, and the forgotten save time makes the next sign-in download the cloud copy.

@@ -16,7 +16,7 @@ internal static class AndroidNativeDataStorageSaver
     {
         UnityEngine.PlayerPrefs.SetString(AndroidNativeDataStorage.SaveNameKey, Convert.ToBase64String(ToBytes(AndroidNativeDataStorageData.OfflineDictionary)));
         UnityEngine.PlayerPrefs.SetString(AndroidNativeDataStorage.LastTimeSaveKey, AndroidNativeDataStorage.LastTimeSave.Ticks.ToString(CultureInfo.InvariantCulture));
-        UnityEngine.PlayerPrefs.SetString(AndroidNativeDataStorage.accunntNameKey, AndroidNativeDataStorage.AccountName);
+        UnityEngine.PlayerPrefs.SetString(AndroidNativeDataStorage.accountNameKey, AndroidNativeDataStorage.AccountName);
         UnityEngine.PlayerPrefs.Save();
     }
 
