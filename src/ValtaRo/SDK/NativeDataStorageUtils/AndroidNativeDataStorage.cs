@@ -14,7 +14,7 @@ namespace ValtaRo.SDK.NativeDataStorageUtils
 /// </summary>
 public static class AndroidNativeDataStorage
 {
-    #region propertis
+    #region properties
 
     /// <summary>
     /// Compared for exact equality with the cloud save's LastModifiedTimestamp. Any difference
